@@ -5,6 +5,13 @@ using UnityEngine;
 /// </summary>
 public class Assembler : MonoBehaviour {
     /// <summary>
+    /// Operation codes in the order that Mount writes them, 0 to 25.
+    /// </summary>
+    public enum Operations {
+        SET, MOVEIN, MOVEOUT, GOTO, JUMP, ENQUEE, DEQUEE, SUM, SUB, MUL, DIV, MOD, LEFTSWIFT, RIGHTSWIFT,
+        ANDBITWISE, ORBITWISE, NOTBITWISE, EQUALLESS, EQUALBIGGER, LESS, BIGGER, EQUAL, DIFF, PASS, POINT, POINTOUT
+    }
+    /// <summary>
     /// Names not listed leave their slot 0, which decodes back as SET 0.
     /// </summary>
     public static int[] Mount(Instruction[] instructions) {

@@ -15,10 +15,10 @@ public class Launcher : MonoBehaviour
         // The Assets path is tried first, then the Project folder; if neither exists the directory
         // itself is read and ReadAllBytes throws.
         string projectPath = Directory.GetCurrentDirectory();
-        if(File.Exists(projectPath+"\\Assets\\Script\\Project\\Sprites\\0.png")){
-            projectPath+="\\Assets\\Script\\Project\\Sprites\\0.png";
-        }else if(File.Exists(projectPath+"\\Project\\Sprites\\0.png")){
-            projectPath+="\\Project\\Sprites\\0.png";
+        if(File.Exists(projectPath+"/Assets/Script/Project/Sprites/0.png")){
+            projectPath+="/Assets/Script/Project/Sprites/0.png";
+        }else if(File.Exists(projectPath+"/Project/Sprites/0.png")){
+            projectPath+="/Project/Sprites/0.png";
         }
         byte[] texture = File.ReadAllBytes(projectPath);
         // The starting 64x64 size is replaced by LoadImage with the PNG's own size.

@@ -5,6 +5,50 @@ using System.Collections.Generic;
 namespace TELVOZO.Image.BMP
 {
     /// <summary>
+    /// The BMP file header fields in file order.
+    /// </summary>
+    public struct BMPFileHeader
+    {
+        /// <summary>
+        /// "BM" (0x4D42)
+        /// </summary>
+        public UInt16 magic;
+        /// <summary>
+        /// size of the whole file in bytes
+        /// </summary>
+        public UInt32 filesize;
+        /// <summary>
+        /// reserved, 0
+        /// </summary>
+        public UInt16 reserved1;
+        /// <summary>
+        /// reserved, 0
+        /// </summary>
+        public UInt16 reserved2;
+        /// <summary>
+        /// offset of the pixel data from the start of the file
+        /// </summary>
+        public UInt32 offset;
+    }
+
+    /// <summary>
+    /// The compression methods of the info header.
+    /// </summary>
+    public enum BMPComressionMode : UInt32
+    {
+        BI_RGB = 0x00,
+        BI_RLE8 = 0x01,
+        BI_RLE4 = 0x02,
+        BI_BITFIELDS = 0x03,
+        BI_JPEG = 0x04,
+        BI_PNG = 0x05,
+        BI_ALPHABITFIELDS = 0x06,
+        BI_CMYK = 0x0B,
+        BI_CMYKRLE8 = 0x0C,
+        BI_CMYKRLE4 = 0x0D
+    }
+
+    /// <summary>
     /// The BMP info header fields in file order.
     /// </summary>
     public struct BitmapInfoHeader
