@@ -133,6 +133,50 @@ public class SceneTests
     }
 
     [Fact]
+    public void EditorLoadsTheFilesCopiesThemWhileStoppedAndSavesThem()
+    {
+        Game.Folder();
+        Game.Write("Assets/Script/Project/main.kis", "x = 1");
+        Game.Write("Assets/Script/Project/main.var", "x\n");
+        Scene scene = Scene.MakeEditor();
+        Assert.Equal("x = 1\n", scene.editor.code.text);
+        Assert.Equal("x\n", scene.editor.vars.text);
+
+        scene.editor.code.text = "x = 2\n";
+        scene.Frame();
+        Assert.Equal("x = 2\n", scene.main.code);
+        Assert.Equal("x\n", scene.main.registers);
+        Assert.True(scene.editor.code.interactable);
+
+        scene.Press("Build");
+        scene.Press("Run");
+        scene.editor.code.text = "x = 3\n";
+        scene.Frame();
+        Assert.Equal("x = 2\n", scene.main.code);
+        Assert.False(scene.editor.code.interactable);
+
+        scene.Press("Save");
+        Assert.StartsWith("x = 3\n", File.ReadAllText("Assets/Script/Project/main.kis"));
+        Assert.StartsWith("x\n", File.ReadAllText("Assets/Script/Project/main.var"));
+    }
+
+    [Fact]
+    public void MemoryLogShowsTheCellsTheScriptSet()
+    {
+        Game.Folder();
+        Game.Write("Assets/Script/Project/main.kis", "x = 6 * 7\n");
+        Game.Write("Assets/Script/Project/main.var", "x\n");
+        Scene scene = Scene.MakeEditor().Frames(1);
+        scene.Press("Build");
+        scene.Press("Run");
+        scene.Frames(2);
+
+        Assert.Contains("$5: 42\n", scene.memoryLog.text.text);
+        Assert.EndsWith("$29: 0\n", scene.memoryLog.text.text);
+        Assert.EndsWith("$19: 0\n", scene.memoryLog.stack.text);
+    }
+
+    [Fact]
     public void BmpImageBecomesATexture()
     {
         BMPImage image = new BMPImage
