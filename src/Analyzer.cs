@@ -46,7 +46,7 @@ public class Analyzer : MonoBehaviour {
         foreach(string line in lines) {
             string[] words = line.Split(new string[]{" ", "\t"}, StringSplitOptions.RemoveEmptyEntries);
             if(words[0] == "set") {
-                SolveSet(words);
+                SolveSet(words.Skip(1).ToArray());
             }
             else if(words[0] == "if") {
                 SolveIf(line);
@@ -64,7 +64,7 @@ public class Analyzer : MonoBehaviour {
                 DeclareFunction(line);
             }
             else if(words[0] == "call") {
-                CallFunction(line);
+                CallFunction(line.Substring(line.IndexOf("call") + 4));
             }
             else if(words[0] == "endfun") {
                 builder.BuildEndFun();
@@ -99,8 +99,8 @@ public class Analyzer : MonoBehaviour {
     }
 
     /// <summary>
-    /// line[0] is used as the target, so a "set" line would pass the keyword itself rather than the
-    /// name after it.
+    /// line[0] is the target and the expression starts at line[2]; a "set" line comes here without
+    /// its keyword.
     /// </summary>
     private void SolveSet(string[] line) {
         string target = line[0];

@@ -44,18 +44,17 @@ public class GPUDriver : MonoBehaviour {
         }
 
         int cont=0;
-        // j walks width and i height, but i is passed as x, so on a non-square sheet tiles are
-        // read transposed or outside the texture.
-        for(int j = 0; j < mainTilemap.width; j+=8) {
-            for(int i = 0; i < mainTilemap.height; i+=8) {
+        // j walks the height as y and i the width as x, so ids count along x first.
+        for(int j = 0; j < mainTilemap.height; j+=8) {
+            for(int i = 0; i < mainTilemap.width; i+=8) {
                 cache8[cont] = mainTilemap.GetPixels(i, j, 8, 8);
                 cont ++;
             }
         }
 
         cont=0;
-        for(int j = 0; j < mainTilemap.width; j+=8) {
-            for(int i = 0; i < mainTilemap.height; i+=8) {
+        for(int j = 0; j < mainTilemap.height; j+=8) {
+            for(int i = 0; i < mainTilemap.width; i+=8) {
                 // 16x16 blocks start on every 8-pixel step, so neighbouring ids overlap; blocks at
                 // the right or top edge reach past the texture.
                 cache16[cont] = mainTilemap.GetPixels(i, j, 16, 16);
@@ -66,8 +65,8 @@ public class GPUDriver : MonoBehaviour {
         cont=0;
         // The 32-pixel loop stops before the last 32 pixels, so this cache has fewer ids than the
         // others and its ids are numbered differently.
-        for(int j = 0; j < mainTilemap.width - 32; j+=8) {
-            for(int i = 0; i < mainTilemap.height - 32; i+=8) {
+        for(int j = 0; j < mainTilemap.height - 32; j+=8) {
+            for(int i = 0; i < mainTilemap.width - 32; i+=8) {
                 cache32[cont] = mainTilemap.GetPixels(i, j, 32, 32);
                 cont ++;
             }

@@ -102,6 +102,19 @@ public class SceneTests
     }
 
     [Fact]
+    public void GpuCachesBothHalvesOfAWideTileset()
+    {
+        Scene scene = Game.Launch("", "", 128, 64);
+        Assert.Equal(128, scene.gpu.cache8.Count);
+        scene.gpu.buffer1.Enqueue((1 << 24) | (20 << 16) | (30 << 8) | 15);
+        scene.gpu.buffer2.Enqueue(0);
+        Scene.Send(scene.gpu, "Update");
+
+        Assert.Equal(scene.gpu.mainTilemap.GetPixel(120, 0), scene.gpu.screen.GetPixel(20, 30));
+        Assert.Equal(scene.gpu.mainTilemap.GetPixel(127, 7), scene.gpu.screen.GetPixel(27, 37));
+    }
+
+    [Fact]
     public void NegativeSecondWordMirrorsTheSprite()
     {
         Scene scene = Game.Launch("", "");

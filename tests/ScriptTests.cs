@@ -57,6 +57,20 @@ public class ScriptTests
     }
 
     [Fact]
+    public void SetAndCallKeywordsWorkAsTheirPlainForms()
+    {
+        Scene scene = Game.Launch(
+            "fun add : u v\nr = u + v\nendfun\n" +
+            "set a = 2 + 3\nb = 2 + 3\n" +
+            "call add : a 4\nc = r\nadd : b 1\n", Vars).Frames(2);
+
+        Assert.Equal(5, scene.Cell("a"));
+        Assert.Equal(5, scene.Cell("b"));
+        Assert.Equal(9, scene.Cell("c"));
+        Assert.Equal(6, scene.Cell("r"));
+    }
+
+    [Fact]
     public void BadLinesThrowInvalid()
     {
         Scene scene = Game.Launch("", Vars);
