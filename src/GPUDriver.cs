@@ -55,19 +55,21 @@ public class GPUDriver : MonoBehaviour {
         cont=0;
         for(int j = 0; j < mainTilemap.height; j+=8) {
             for(int i = 0; i < mainTilemap.width; i+=8) {
-                // 16x16 blocks start on every 8-pixel step, so neighbouring ids overlap; blocks at
-                // the right or top edge reach past the texture.
-                cache16[cont] = mainTilemap.GetPixels(i, j, 16, 16);
+                // 16x16 blocks start on every 8-pixel step, so neighbouring ids overlap; ids whose
+                // block would reach past the right or top edge are left out.
+                if(i + 16 <= mainTilemap.width && j + 16 <= mainTilemap.height)
+                    cache16[cont] = mainTilemap.GetPixels(i, j, 16, 16);
                 cont ++;
             }
         }
 
         cont=0;
-        // The 32-pixel loop stops before the last 32 pixels, so this cache has fewer ids than the
-        // others and its ids are numbered differently.
-        for(int j = 0; j < mainTilemap.height - 32; j+=8) {
-            for(int i = 0; i < mainTilemap.width - 32; i+=8) {
-                cache32[cont] = mainTilemap.GetPixels(i, j, 32, 32);
+        // Ids are numbered as in the other caches; those whose block would reach past the edge are
+        // left out.
+        for(int j = 0; j < mainTilemap.height; j+=8) {
+            for(int i = 0; i < mainTilemap.width; i+=8) {
+                if(i + 32 <= mainTilemap.width && j + 32 <= mainTilemap.height)
+                    cache32[cont] = mainTilemap.GetPixels(i, j, 32, 32);
                 cont ++;
             }
         }

@@ -83,7 +83,7 @@ public class SceneTests
         gpu.buffer2.Enqueue(0);
         gpu.buffer1.Enqueue((3 << 24) | (50 << 16) | (30 << 8) | 9);
         gpu.buffer2.Enqueue(0);
-        gpu.buffer1.Enqueue((4 << 24) | (90 << 16) | (90 << 8) | 5);
+        gpu.buffer1.Enqueue((4 << 24) | (90 << 16) | (90 << 8) | 9);
         gpu.buffer2.Enqueue(0);
         Scene.Send(gpu, "Update");
 

@@ -123,10 +123,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The block row by row from its bottom.
+        /// The block row by row from its bottom; a block that does not fit in the texture throws.
         /// </summary>
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
+            if (x < 0 || y < 0 || x + blockWidth > width || y + blockHeight > height)
+                throw new ArgumentException("Texture rectangle is out of bounds");
             Color[] block = new Color[blockWidth * blockHeight];
             for (int i = 0; i < block.Length; i++)
             {
