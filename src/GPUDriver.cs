@@ -78,9 +78,10 @@ public class GPUDriver : MonoBehaviour {
     void Update() {
         if(mainTilemap != null) {
             if(buffer1.Count > 0 || buffer2.Count > 0) {
-                // The screen is replaced with the shared clear texture before drawing, so every
-                // batch is drawn onto the same texture.
+                // The screen is replaced with the shared clear texture, wiped before each batch is
+                // drawn onto it.
                 screen = clearText;
+                screen.SetPixels32(new Color32[128 * 128]);
                 renderer.sprite = Sprite.Create(screen, clearRect, Vector2.zero, pixelPerUnit);
                 screen.filterMode = FilterMode.Point;
                 screen.wrapMode = TextureWrapMode.Clamp;

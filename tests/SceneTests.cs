@@ -99,6 +99,11 @@ public class SceneTests
         gpu.WriteText(0, 0, "AB");
         Assert.Equal(tiles.GetPixel(8, 32), gpu.screen.GetPixel(0, 0));
         Assert.Equal(tiles.GetPixel(16, 32), gpu.screen.GetPixel(7, 0));
+
+        gpu.buffer1.Enqueue(0);
+        gpu.buffer2.Enqueue(0);
+        Scene.Send(gpu, "Update");
+        Assert.Equal(Color.clear, gpu.screen.GetPixel(5, 6));
     }
 
     [Fact]
