@@ -86,8 +86,11 @@ public class ItiMachine : MonoBehaviour
     public void Fetch(int[] instrs){
         PC = 0;
         instructions = instrs;
-        // Memory is cleared on every load, so values from a previous run never carry over.
+        // Memory and stack are cleared on every load, so values from a previous run never carry
+        // over.
         memory = new int[memory.Length];
+        stack = new int[stack.Length];
+        stackCount = 0;
     }
 
     public void Set(int value){

@@ -100,8 +100,10 @@ public class ItiMachineBackup : MonoBehaviour
     public void Fetch(int[] instrs){
         PC = 0;
         instructions = instrs;
-        // Fetch keeps the memory size and zeroes all values.
+        // Fetch keeps the memory and stack sizes and zeroes all values.
         memory = new int[memory.Length];
+        stack = new int[stack.Length];
+        stackCount = 0;
     }
 
     public void Set(int value){

@@ -57,6 +57,18 @@ public class ScriptTests
     }
 
     [Fact]
+    public void LoadingAProgramEmptiesTheStackThatAFailedRunLeft()
+    {
+        Scene scene = Game.Launch("fun f : u\nr = 1 / u\nendfun\nf : 0\n", Vars);
+        Assert.ThrowsAny<Exception>(() => scene.Frames(2));
+        Assert.Equal(1u, scene.vm.stackCount);
+        scene.packManager.Build();
+
+        Assert.Equal(0u, scene.vm.stackCount);
+        Assert.Equal(0, scene.vm.stack[0]);
+    }
+
+    [Fact]
     public void SetAndCallKeywordsWorkAsTheirPlainForms()
     {
         Scene scene = Game.Launch(
