@@ -45,7 +45,10 @@ public class Analyzer : MonoBehaviour {
         string[] lines = mainCode.Split(new string[]{"\n"}, StringSplitOptions.RemoveEmptyEntries);
         foreach(string line in lines) {
             string[] words = line.Split(new string[]{" ", "\t"}, StringSplitOptions.RemoveEmptyEntries);
-            if(words[0] == "set") {
+            if(words.Length == 0) {
+                Debug.Log("Skip Line");
+            }
+            else if(words[0] == "set") {
                 SolveSet(words.Skip(1).ToArray());
             }
             else if(words[0] == "if") {

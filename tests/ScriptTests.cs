@@ -73,7 +73,7 @@ public class ScriptTests
     {
         Scene scene = Game.Launch(
             "fun add : u v\nr = u + v\nendfun\n" +
-            "set a = 2 + 3\nb = 2 + 3\n" +
+            "set a = 2 + 3\n \t \nb = 2 + 3\n" +
             "call add : a 4\nc = r\nadd : b 1\n", Vars).Frames(2);
 
         Assert.Equal(5, scene.Cell("a"));
