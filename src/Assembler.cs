@@ -9,7 +9,7 @@ public class Assembler : MonoBehaviour {
     /// </summary>
     public enum Operations {
         SET, MOVEIN, MOVEOUT, GOTO, JUMP, ENQUEE, DEQUEE, SUM, SUB, MUL, DIV, MOD, LEFTSWIFT, RIGHTSWIFT,
-        ANDBITWISE, ORBITWISE, NOTBITWISE, EQUALLESS, EQUALBIGGER, LESS, BIGGER, EQUAL, DIFF, PASS, POINT, POINTOUT
+        ORBITWISE, ANDBITWISE, NOTBITWISE, EQUALLESS, EQUALBIGGER, LESS, BIGGER, EQUAL, DIFF, PASS, POINT, POINTOUT
     }
     /// <summary>
     /// Names not listed leave their slot 0, which decodes back as SET 0.

@@ -40,10 +40,8 @@ public class ItiMachine : MonoBehaviour
         functionData[(int)Assembler.Operations.MOD] = Mod;
         functionData[(int)Assembler.Operations.LEFTSWIFT] = SwiftLeft;
         functionData[(int)Assembler.Operations.RIGHTSWIFT] = SwiftRight;
-        // ANDBITWISE is mapped to Or and ORBITWISE to And; scripts depend on this mapping as it
-        // stands.
-        functionData[(int)Assembler.Operations.ANDBITWISE] = Or;
-        functionData[(int)Assembler.Operations.ORBITWISE] = And;
+        functionData[(int)Assembler.Operations.ANDBITWISE] = And;
+        functionData[(int)Assembler.Operations.ORBITWISE] = Or;
         functionData[(int)Assembler.Operations.NOTBITWISE] = Not;
         functionData[(int)Assembler.Operations.EQUALLESS] = EqualLess;
         functionData[(int)Assembler.Operations.EQUALBIGGER] = EqualBigger;

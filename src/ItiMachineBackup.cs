@@ -70,9 +70,9 @@ public class ItiMachineBackup : MonoBehaviour
         }else if(instruction==(int)Assembler.Operations.RIGHTSWIFT){
             SwiftRight(data);
         }else if(instruction==(int)Assembler.Operations.ANDBITWISE){
-            Or(data);
-        }else if(instruction==(int)Assembler.Operations.ORBITWISE){
             And(data);
+        }else if(instruction==(int)Assembler.Operations.ORBITWISE){
+            Or(data);
         }else if(instruction==(int)Assembler.Operations.NOTBITWISE){
             Not(data);
         }else if(instruction==(int)Assembler.Operations.EQUALLESS){

@@ -14,7 +14,7 @@ public class ScriptTests
         Scene scene = Game.Launch(
             "a = 2 + 3 * 4\n" +
             "b = 17 % 5 << 2 - 1 >> 1\n" +
-            "c = 12 | 3 & 5\n" +
+            "c = 6 | 3 & 5\n" +
             "n = 5 ~ 0\n" +
             "d = 20 / 3\n" +
             "p = #a\n" +
