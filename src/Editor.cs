@@ -54,16 +54,16 @@ public class Editor : MonoBehaviour
     }
     public void Save(){
         StreamWriter writer = new StreamWriter("Assets/Script/Project/main.kis");
-        // Splitting on '\n' and writing each piece with WriteLine adds one extra line ending per
-        // save if the text already ended in "\n".
-        string[] subcodes = code.text.Split('\n');
+        // The field ends in "\n" after a load, so trailing line endings are dropped before each
+        // line is written with its own.
+        string[] subcodes = code.text.TrimEnd('\n').Split('\n');
         foreach (var subcode in subcodes)
         {
             writer.WriteLine(subcode);
         }
         writer.Close();
         writer = new StreamWriter("Assets/Script/Project/main.var");
-        string[] subvars = vars.text.Split('\n');
+        string[] subvars = vars.text.TrimEnd('\n').Split('\n');
         foreach (var subvar in subvars)
         {
             writer.WriteLine(subvar);
