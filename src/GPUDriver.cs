@@ -201,9 +201,9 @@ public class GPUDriver : MonoBehaviour {
         else {
             ic = 0;
             for(y=yp; y < (yp+8); y++) {
-                // Mirrored drawing: the offset starts at the tile width and drops by 2 per column,
-                // so column k lands at xp+8-k.
-                ix = 8;
+                // Mirrored drawing: the offset starts one below the tile width and drops by 2 per
+                // column, so column k lands at xp+7-k.
+                ix = 7;
                 for(x=xp; x < (xp+8); x++) {
                     if(cache8[id][ic] != Color.clear) {
                         if(x <= 127 && x + ix >= 0 && y <= 127 && y >= 0)
@@ -236,7 +236,7 @@ public class GPUDriver : MonoBehaviour {
         else {
             ic = 0;
             for(y=yp; y < (yp+16); y++) {
-                ix = 16;
+                ix = 15;
                 for(x=xp; x < (xp+16); x++) {
                     if(cache16[id][ic] != Color.clear) {
                         if(x <= 127 && x + ix >= 0 && y <= 127 && y >= 0)
@@ -269,7 +269,7 @@ public class GPUDriver : MonoBehaviour {
         else {
             ic = 0;
             for(y=yp; y < (yp+32); y++) {
-                ix = 32;
+                ix = 31;
                 for(x=xp; x < (xp+32); x++) {
                     if(cache32[id][ic] != Color.clear) {
                         if(x <= 127 && x + ix >= 0 && y <= 127 && y >= 0)

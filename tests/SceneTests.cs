@@ -127,9 +127,9 @@ public class SceneTests
         scene.gpu.buffer2.Enqueue(0xFF);
         Scene.Send(scene.gpu, "Update");
 
-        Assert.Equal(new Color(1, 0, 0, 1), scene.gpu.screen.GetPixel(28, 30));
-        Assert.Equal(scene.gpu.mainTilemap.GetPixel(7, 0), scene.gpu.screen.GetPixel(21, 30));
-        Assert.Equal(Color.clear, scene.gpu.screen.GetPixel(20, 30));
+        Assert.Equal(new Color(1, 0, 0, 1), scene.gpu.screen.GetPixel(27, 30));
+        Assert.Equal(scene.gpu.mainTilemap.GetPixel(7, 0), scene.gpu.screen.GetPixel(20, 30));
+        Assert.Equal(Color.clear, scene.gpu.screen.GetPixel(28, 30));
     }
 
     [Fact]
