@@ -131,7 +131,7 @@ public class Analyzer : MonoBehaviour {
         string[] val2 = values[1].Split(new string[]{" "}, StringSplitOptions.RemoveEmptyEntries);
 
         string op = "";
-        for(int i=0; i<6; i++) {
+        for(int i=0; i<operators.Length; i++) {
             if(exp.Contains(operators[i])) {
                 op = operators[i];
                 break;
@@ -153,7 +153,7 @@ public class Analyzer : MonoBehaviour {
         string[] val2 = values[1].Split(new string[]{" "}, StringSplitOptions.RemoveEmptyEntries);
 
         string op = "";
-        for(int i=0; i<6; i++) {
+        for(int i=0; i<operators.Length; i++) {
             if(exp.Contains(operators[i])) {
                 op = operators[i];
                 break;
