@@ -85,7 +85,7 @@ public class Assembler : MonoBehaviour {
         int type = (ist >> 27) & (1 << 5) - 1;
         // Bit 26 is treated as the sign: when set, the high bits are filled so 0x7FFFFFF decodes
         // as -1; otherwise the low 27 bits pass unchanged.
-        int data = ((int)(ist & (1 << 26)) >> 26) * (int)sign | (ist & (1 << 27) - 1);
+        int data = ((ist & (1 << 26)) >> 26) * (int)sign | (ist & (1 << 27) - 1);
         if(type == 0) 
             ins = new Instruction("SET", data);
         if(type == 1)

@@ -73,7 +73,7 @@ public class ItiMachine : MonoBehaviour
     public void Tick(){
         crop = 0xF8000000;
         // Bits 31..27 give the opcode, 0 to 31.
-        instruction = (int)((instructions[PC]>>27)&31);
+        instruction = (instructions[PC]>>27)&31;
         // Bit 26 is the sign: when set, the top five bits are filled in, so 0x07FFFFFF decodes to
         // -1 and 0x04000000 to -67108864.
         data = ((instructions[PC] & 0x04000000)>>26)*(int)crop | (instructions[PC] & 0x07FFFFFF);

@@ -38,7 +38,7 @@ public class ItiMachineBackup : MonoBehaviour
     /// </summary>
     public void Tick(){
         crop = 0xF8000000;
-        instruction = (int)((instructions[PC]>>27)&31);
+        instruction = (instructions[PC]>>27)&31;
         // Bit 26 set fills the upper five bits, so the data value becomes negative.
         data = ((instructions[PC] & 0x04000000)>>26)*(int)crop | (instructions[PC] & 0x07FFFFFF);
         if(instruction==(int)Assembler.Operations.SET){
