@@ -12,7 +12,7 @@ public class Builder : MonoBehaviour {
     public List<Instruction> instructions;
     public Dictionary<string, string> operators;
     /// <summary>
-    /// Maps each comparison to its negation; not used by the code shown.
+    /// Maps each comparison to its negation; nothing reads it.
     /// </summary>
     public Dictionary<string, string> inverse;
     public Stack<uint> ifscope;
