@@ -70,8 +70,7 @@ public class Builder : MonoBehaviour {
     /// 4" yields 20.
     /// </summary>
     public void BuildExpression(string[] expression) {
-        string receiveV0 = expression[0];
-        SetOrMoveValue(receiveV0, vm.worka);
+        SetOrMoveValue(expression[0], vm.worka);
         
         // Only odd lengths (value, op, value ...) run the loop; an even-length chain silently
         // keeps just the first value.
