@@ -10,7 +10,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Scene
 {
-    // Cells 0-4 are worka, workb, compa, compb and target; Builder.BuildCall pushes cell 4.
+    // Cells 0-4 are worka, workb, compa, compb and target.
     public ItiMachine vm = new ItiMachine(1024, 256, 0, 1, 2, 3, 4);
     public Analyzer analyzer = new Analyzer();
     public Builder builder = new Builder();

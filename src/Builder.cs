@@ -184,7 +184,7 @@ public class Builder : MonoBehaviour {
         // Return address is two past this SET: the ENQUEE and GOTO come first, so the callee
         // returns to the instruction after the GOTO.
         instructions.Add(new Instruction("SET", instructions.Count + 2));
-        instructions.Add(new Instruction("ENQUEE", 4));
+        instructions.Add(new Instruction("ENQUEE", vm.target));
         instructions.Add(new Instruction("GOTO", analyzer.functions[name].position));
     }
 
