@@ -9,7 +9,7 @@ using UnityEngine;
 public class GPUDriver : MonoBehaviour {
     public SpriteRenderer renderer;
     public Texture2D mainTilemap, textMap, screen;
-    private Texture2D clearText;
+    private Texture2D clearTexture;
     private Rect clearRect;
     public float pixelPerUnit; 
     public int ghraphicx, ghraphicy, data2;
@@ -27,7 +27,7 @@ public class GPUDriver : MonoBehaviour {
     private int x, y, xi, yi, ix, ic;
 
     public void Setup() {
-        clearText = new Texture2D(128, 128, TextureFormat.RGBA32, false);
+        clearTexture = new Texture2D(128, 128, TextureFormat.RGBA32, false);
         clearRect = new Rect(0, 0, 128, 128);
         screen = new Texture2D(128, 128, TextureFormat.RGBA32, false);
         renderer.sprite = Sprite.Create(screen, new Rect(0, 0, 128, 128), new Vector2(0, 0), pixelPerUnit);
@@ -80,7 +80,7 @@ public class GPUDriver : MonoBehaviour {
             if(buffer1.Count > 0 || buffer2.Count > 0) {
                 // The screen is replaced with the shared clear texture, wiped before each batch is
                 // drawn onto it.
-                screen = clearText;
+                screen = clearTexture;
                 screen.SetPixels32(new Color32[128 * 128]);
                 renderer.sprite = Sprite.Create(screen, clearRect, Vector2.zero, pixelPerUnit);
                 screen.filterMode = FilterMode.Point;
